@@ -20,9 +20,9 @@ namespace ConsoleApplication1
             if (usaProxy())
             {
                 WebProxy prox = null;
-                String url_proxy = System.Configuration.ConfigurationSettings.AppSettings[getProxyURL()];
-                String proxy_usuario = System.Configuration.ConfigurationSettings.AppSettings[getProxyUsuario()];
-                String proxy_senha = System.Configuration.ConfigurationSettings.AppSettings[getProxySenha()];
+                String url_proxy = getProxyURL();
+                String proxy_usuario = getProxyUsuario();
+                String proxy_senha = getProxySenha();
                 ICredentials credenciaisCreds = (ICredentials)new NetworkCredential(proxy_usuario, proxy_senha);
                 prox = new WebProxy(url_proxy, true, null, credenciaisCreds);
                 soap.Proxy = prox;

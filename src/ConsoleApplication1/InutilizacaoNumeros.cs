@@ -64,8 +64,8 @@ namespace ConsoleApplication1
 
             try
             {
-                if (!versao.Equals("4.00")) ret = wsInutilizacao.nfeInutilizacaoNF(dadosInutiliza);
-                else ret = wsInutilizacao.nfeInutilizacaoNF2(dadosInutiliza);
+                if (!versao.Equals("4.00")) ret = wsInutilizacao.nfeInutilizacaoNF2(dadosInutiliza);
+                else ret = wsInutilizacao.nfeInutilizacaoNF(dadosInutiliza);
                 return ret.OuterXml;
             }
             catch (Exception e)

@@ -27,6 +27,10 @@ namespace ConsoleApplication1
 			{
 				return (new StatusServicoPR()).chamaServico(strUrl, sNFeCabecMsg, sNFeDadosMsg, pTest, ref pProtocoloSeguranca);
 			}
+			else if (strUF == "29" && !sNFeCabecMsg.Substring(3).Equals("4.00")) // BA
+			{
+				return (new StatusServicoBA()).chamaServico(strUrl, sNFeCabecMsg, sNFeDadosMsg, pTest, ref pProtocoloSeguranca);
+			}
 			else
 			{
 				InfeStatusServico objConsulta = BuscaServico(strUF, sNFeCabecMsg.Substring(3));

@@ -6,6 +6,42 @@ using System.Diagnostics;
 namespace dpecConsulta {
 
 	/// <remarks/>
+	[System.Diagnostics.DebuggerStepThroughAttribute()]
+	[System.ComponentModel.DesignerCategoryAttribute("code")]
+	[System.Web.Services.WebServiceBindingAttribute(Name="SCEConsultaRFBSoap12", Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCEConsultaRFB")]
+	public partial class SCEConsultaRFB : System.Web.Services.Protocols.SoapHttpClientProtocol, ConsoleApplication1.ISCEConsultaRFB {
+		
+		private sceCabecMsg sceCabecMsgValueField;
+		
+		/// <remarks/>
+		public SCEConsultaRFB() {
+			this.SoapVersion = System.Web.Services.Protocols.SoapProtocolVersion.Soap12;
+		}
+		
+		/// <remarks/>
+		public sceCabecMsg sceCabecMsgValue {
+			get {
+				return this.sceCabecMsgValueField;
+			}
+			set {
+				this.sceCabecMsgValueField = value;
+			}
+		}
+		
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.portalfiscal.inf.br/nfe/wsdl/SCEConsultaRFB/sceConsultaDPEC", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Bare)]
+		[System.Web.Services.Protocols.SoapHeaderAttribute("sceCabecMsgValue", Direction=System.Web.Services.Protocols.SoapHeaderDirection.InOut)]
+		[global::TraceExtension.TraceExtensionAttribute()]
+		[ConsoleApplication1.ConsertaConteudoExtensionAttribute()]
+		[return: System.Xml.Serialization.XmlElementAttribute("nfeResultMsg", Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCEConsultaRFB", IsNullable=true)]
+		public System.Xml.XmlNode sceConsultaDPEC([System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCEConsultaRFB")] System.Xml.XmlNode nfeDadosMsg) {
+			object[] results = this.Invoke("sceConsultaDPEC", new object[] {
+						nfeDadosMsg});
+			return ((System.Xml.XmlNode)(results[0]));
+		}
+	}
+	
+	/// <remarks/>
 	[System.SerializableAttribute()]
 	[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCEConsultaRFB")]
 	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCEConsultaRFB", IsNullable=false)]

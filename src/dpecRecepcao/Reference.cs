@@ -6,6 +6,42 @@ using System.Diagnostics;
 namespace dpecRecepcao {
 
 	/// <remarks/>
+	[System.Diagnostics.DebuggerStepThroughAttribute()]
+	[System.ComponentModel.DesignerCategoryAttribute("code")]
+	[System.Web.Services.WebServiceBindingAttribute(Name="SCERecepcaoRFBSoap12", Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCERecepcaoRFB")]
+	public partial class SCERecepcaoRFB : System.Web.Services.Protocols.SoapHttpClientProtocol, ConsoleApplication1.ISCERecepcaoRFB {
+		
+		private sceCabecMsg sceCabecMsgValueField;
+		
+		/// <remarks/>
+		public SCERecepcaoRFB() {
+			this.SoapVersion = System.Web.Services.Protocols.SoapProtocolVersion.Soap12;
+		}
+		
+		/// <remarks/>
+		public sceCabecMsg sceCabecMsgValue {
+			get {
+				return this.sceCabecMsgValueField;
+			}
+			set {
+				this.sceCabecMsgValueField = value;
+			}
+		}
+		
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.portalfiscal.inf.br/nfe/wsdl/SCERecepcaoRFB/sceRecepcaoDPEC", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Bare)]
+		[System.Web.Services.Protocols.SoapHeaderAttribute("sceCabecMsgValue", Direction=System.Web.Services.Protocols.SoapHeaderDirection.InOut)]
+		[global::TraceExtension.TraceExtensionAttribute()]
+		[ConsoleApplication1.ConsertaConteudoExtensionAttribute()]
+		[return: System.Xml.Serialization.XmlElementAttribute("nfeResultMsg", Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCERecepcaoRFB", IsNullable=true)]
+		public System.Xml.XmlNode sceRecepcaoDPEC([System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCERecepcaoRFB")] System.Xml.XmlNode nfeDadosMsg) {
+			object[] results = this.Invoke("sceRecepcaoDPEC", new object[] {
+						nfeDadosMsg});
+			return ((System.Xml.XmlNode)(results[0]));
+		}
+	}
+	
+	/// <remarks/>
 	[System.SerializableAttribute()]
 	[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCERecepcaoRFB")]
 	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/SCERecepcaoRFB", IsNullable=false)]

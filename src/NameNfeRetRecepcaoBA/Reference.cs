@@ -1,0 +1,7 @@
+namespace NameNfeRetRecepcaoBA {
+    using System.Xml.Serialization;
+    
+    /// <remarks/>
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    public partial class NfeRetAutorizacaoBA : NameNfeRetRecepcao.NfeRetAutorizacao { }
+}

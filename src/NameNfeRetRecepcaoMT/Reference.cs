@@ -1,0 +1,7 @@
+namespace NameNfeRetRecepcaoMT {
+    using System.Xml.Serialization;
+    
+    /// <remarks/>
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    public partial class NfeRetAutorizacaoMT : NameNfeRetRecepcao.NfeRetAutorizacao { }
+}

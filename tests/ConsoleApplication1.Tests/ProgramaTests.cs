@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.Xml;
+using System.Xml;
+using Xunit;
+
+namespace ConsoleApplication1.Tests
+{
+    public class ProgramaTests
+    {
+        [Fact]
+        public void SemOperacaoOuOperacaoDesconhecidaMostraOModoDeUsar()
+        {
+            var programa = new Programa();
+            string saida = programa.Executa();
+            Assert.Contains("Operação não especificada", saida);
+            Assert.Contains("Modo de usar:", saida);
+            saida = programa.Executa("xyz");
+            Assert.Contains("Operação desconhecida: xyz", saida);
+        }
+
+        [Fact]
+        public void ValidaXSDLeAsPastasDoIni()
+        {
+            var programa = new Programa(new Dictionary<string, string> { { "pastaXSD", Dados.pastaXsd() }, { "arquivosXSD.NFe", "nfe.xsd" } });
+            File.WriteAllText(programa.Arquivo("ok.xml"), Dados.nfe(Dados.novaChave()));
+            File.WriteAllText(programa.Arquivo("erro.xml"), Dados.nfe(Dados.novaChave(), "doze"));
+            string saida = programa.Executa("validaXSD", "NFe", "ok.xml");
+            Assert.Contains("Carregando XSD:", saida);
+            Assert.DoesNotContain("Erro Fatal", saida);
+            saida = programa.Executa("validaXSD", "NFe", "erro.xml");
+            Assert.Contains("Foram detectados erros na estrutura do XML", saida);
+            Assert.Contains("nNF", saida);
+        }
+
+        [Fact]
+        public void AssinaCadaInfNFeEAssinaEcfODocumentoInteiro()
+        {
+            var programa = new Programa();
+            string c1 = Dados.novaChave(), c2 = Dados.novaChave();
+            File.WriteAllText(programa.Arquivo("lote.xml"), "<lote>" + Dados.nfe(c1) + Dados.nfe(c2) + "</lote>");
+
+            programa.Executa("assina", "infNFe", "lote.xml", "assinado.xml");
+            var doc = new XmlDocument { PreserveWhitespace = true };
+            doc.Load(programa.Arquivo("assinado.xml"));
+            Assert.Equal(2, Ambiente.assinaturasValidas(doc));
+            foreach (XmlElement inf in doc.GetElementsByTagName("infNFe"))
+            {
+                var assinatura = (XmlElement)inf.NextSibling;
+                Assert.Equal("Signature", assinatura.LocalName);
+                Assert.Equal("#" + inf.GetAttribute("Id"), assinatura.GetElementsByTagName("Reference", SignedXml.XmlDsigNamespaceUrl)[0].Attributes["URI"].Value);
+            }
+
+            File.WriteAllText(programa.Arquivo("rz.xml"), Dados.ReducaoZ);
+            programa.Executa("assinaecf", "Mensagem", "rz.xml", "ecf.xml");
+            doc = new XmlDocument { PreserveWhitespace = true };
+            doc.Load(programa.Arquivo("ecf.xml"));
+            Assert.Equal(1, Ambiente.assinaturasValidas(doc));
+            Assert.Equal("", ((XmlElement)doc.GetElementsByTagName("Reference", SignedXml.XmlDsigNamespaceUrl)[0]).GetAttribute("URI"));
+            doc.GetElementsByTagName("VendaBrutaDiaria")[0].InnerText = "9999.00";
+            Assert.Throws<Xunit.Sdk.TrueException>(() => Ambiente.assinaturasValidas(doc));
+        }
+
+        [Fact]
+        public void AssinaRecusaTagSemIdECertificadoDesconhecido()
+        {
+            var programa = new Programa();
+            File.WriteAllText(programa.Arquivo("semid.xml"), "<NFe><infNFe><nNF>1</nNF></infNFe></NFe>");
+            Assert.Contains("Não foi encontrado o atributo 'Id' da tag infNFe", programa.Executa("assina", "infNFe", "semid.xml", "saida.xml"));
+            Assert.False(File.Exists(programa.Arquivo("saida.xml")));
+
+            programa = new Programa(new Dictionary<string, string> { { "nomeCertificado", "CN=Desconhecido" } });
+            File.WriteAllText(programa.Arquivo("nfe.xml"), Dados.nfe(Dados.novaChave()));
+            Assert.Contains("Certificado Digital não encontrado", programa.Executa("assina", "infNFe", "nfe.xml", "saida.xml"));
+        }
+    }
+}

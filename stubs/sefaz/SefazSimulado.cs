@@ -13,7 +13,7 @@ using System.Xml;
 
 namespace SefazSimulado
 {
-    /// <summary>Erro causado pela requisição (vira SOAP Fault do tipo Sender/Client).</summary>
+    // Erro causado pela requisição (vira SOAP Fault do tipo Sender/Client).
     class FalhaCliente : Exception
     {
         public FalhaCliente(string mensagem) : base(mensagem) { }
@@ -35,15 +35,8 @@ namespace SefazSimulado
                 return 2;
             }
             TcpListener ouvinte = new TcpListener(IPAddress.Loopback, porta);
-            try
-            {
-                ouvinte.Start();
-            }
-            catch (SocketException ex)
-            {
-                Console.Error.WriteLine("SefazSimulado: não foi possível escutar na porta " + porta + ": " + ex.Message);
-                return 1;
-            }
+            try { ouvinte.Start(); }
+            catch (SocketException ex) { Console.Error.WriteLine("SefazSimulado: porta " + porta + ": " + ex.Message); return 1; }
             Console.WriteLine("SefazSimulado escutando em http://127.0.0.1:" + porta + "/");
             Console.Out.Flush();
             while (true)
@@ -55,7 +48,7 @@ namespace SefazSimulado
             }
         }
 
-        /// <summary>Atende as requisições de uma conexão até o cliente fechá-la.</summary>
+        // Atende as requisições de uma conexão até o cliente fechá-la.
         static void atendeConexao(TcpClient cliente)
         {
             try
@@ -104,13 +97,10 @@ namespace SefazSimulado
             }
             catch (IOException) { }
             catch (SocketException) { }
-            catch (Exception ex)
-            {
-                Console.Error.WriteLine("SefazSimulado: " + ex);
-            }
+            catch (Exception ex) { Console.Error.WriteLine("SefazSimulado: " + ex); }
         }
 
-        /// <summary>Interpreta o envelope SOAP e responde 200 com o envelope ou 500 com um Fault.</summary>
+        // Interpreta o envelope SOAP e responde 200 com o envelope ou 500 com um Fault.
         static void trataRequisicao(Stream saida, byte[] corpo, string tipoConteudo, bool mantem)
         {
             bool soap12 = tipoConteudo.IndexOf("soap+xml", StringComparison.OrdinalIgnoreCase) >= 0;
@@ -119,16 +109,9 @@ namespace SefazSimulado
             string envelope;
             try
             {
-                XmlDocument doc = new XmlDocument();
-                doc.PreserveWhitespace = true;
-                try
-                {
-                    doc.Load(new MemoryStream(corpo));
-                }
-                catch (XmlException ex)
-                {
-                    throw new FalhaCliente("Requisição SOAP inválida: " + ex.Message);
-                }
+                XmlDocument doc = Servicos.novoDocumento();
+                try { doc.Load(new MemoryStream(corpo)); }
+                catch (XmlException ex) { throw new FalhaCliente("Requisição SOAP inválida: " + ex.Message); }
                 XmlElement env = doc.DocumentElement;
                 if (env.LocalName != "Envelope" || (env.NamespaceURI != SOAP11 && env.NamespaceURI != SOAP12))
                     throw new FalhaCliente("Requisição SOAP inválida: falta o Envelope");
@@ -136,7 +119,8 @@ namespace SefazSimulado
                 XmlElement corpoSoap = Servicos.filho(env, "Body");
                 XmlElement pedido = corpoSoap == null ? null : Servicos.filho(corpoSoap, null);
                 if (pedido == null) throw new FalhaCliente("Requisição SOAP inválida: Body vazio");
-                nome = pedido.LocalName;
+                XmlElement interno = Servicos.filho(pedido, null);
+                nome = interno != null && pedido.LocalName.Contains("DadosMsg") ? interno.LocalName : pedido.LocalName;
 
                 // cabeçalho nfeCabecMsg/sceCabecMsg (layouts anteriores à 4.00): lê cUF e devolve o mesmo
                 string cUFCabec = null, cabecResposta = "";
@@ -202,7 +186,7 @@ namespace SefazSimulado
             return cabecalhos.TryGetValue(nome, out v) ? v : null;
         }
 
-        /// <summary>Lê uma linha terminada em LF (sem o CR); null no fim do fluxo.</summary>
+        // Lê uma linha terminada em LF (sem o CR); null no fim do fluxo.
         static string leLinha(Stream s)
         {
             MemoryStream linha = new MemoryStream();
@@ -214,7 +198,7 @@ namespace SefazSimulado
             return texto.EndsWith("\r") ? texto.Substring(0, texto.Length - 1) : texto;
         }
 
-        /// <summary>Lê o corpo pelo Content-Length ou em pedaços (Transfer-Encoding: chunked).</summary>
+        // Lê o corpo pelo Content-Length ou em pedaços (Transfer-Encoding: chunked).
         static byte[] leCorpo(Stream s, Dictionary<string, string> cabecalhos)
         {
             string te = valor(cabecalhos, "Transfer-Encoding") ?? "";

@@ -28,25 +28,10 @@ namespace SefazSimulado
             { 563, "Rejeição: Já existe pedido de Inutilização com a mesma faixa de inutilização" },
         };
 
-        class Nota
-        {
-            public string nfe, protNFe, versao, cUF;
-            public bool cancelada;
-            public List<string> cces = new List<string>();
-        }
-
-        class Lote
-        {
-            public List<string> nfes = new List<string>();
-            public List<string> protocolos; // preenchido na primeira consulta do recibo
-            public string cUF;
-        }
-
-        class Faixa
-        {
-            public string chave;
-            public long ini, fin;
-        }
+        class Nota { public string nfe, protNFe, versao, cUF; public bool cancelada; public List<string> cces = new List<string>(); }
+        // protocolos: preenchido na primeira consulta do recibo
+        class Lote { public List<string> nfes = new List<string>(), protocolos; public string cUF; }
+        class Faixa { public string chave; public long ini, fin; }
 
         readonly object trava = new object();
         readonly Dictionary<string, Lote> lotes = new Dictionary<string, Lote>();
@@ -55,7 +40,7 @@ namespace SefazSimulado
         readonly Dictionary<string, string> dpecs = new Dictionary<string, string>();
         long sequencia = (long)(DateTime.Now.TimeOfDay.TotalSeconds * 100);
 
-        /// <summary>Trata o filho do Body e devolve o conteúdo do Body da resposta.</summary>
+        // Trata o filho do Body e devolve o conteúdo do Body da resposta.
         public string trataMensagem(XmlElement pedido, string cUFCabec)
         {
             lock (trava)
@@ -67,11 +52,7 @@ namespace SefazSimulado
                 string resposta = trataNFe(msg, cUFCabec);
                 // nfeDadosMsg -> nfeResultMsg (sceDadosMsg -> sceResultMsg), mesmo namespace
                 string nome = pedido.LocalName.Contains("DadosMsg") ? pedido.LocalName.Replace("DadosMsg", "ResultMsg") : pedido.LocalName + "Result";
-                string corpo = "<" + nome + " xmlns=\"" + escapa(pedido.NamespaceURI) + "\">" + resposta + "</" + nome + ">";
-                // o proxy NfeCancelamento2 do projeto (gerado do WSDL 2.00) espera nfeCancelamentoNF2Result
-                if (msg.LocalName == "cancNFe")
-                    corpo += "<nfeCancelamentoNF2Result xmlns=\"" + escapa(pedido.NamespaceURI) + "\">" + resposta + "</nfeCancelamentoNF2Result>";
-                return corpo;
+                return "<" + nome + " xmlns=\"" + escapa(pedido.NamespaceURI) + "\">" + resposta + "</" + nome + ">";
             }
         }
 
@@ -95,10 +76,8 @@ namespace SefazSimulado
         }
 
         string respostaStatus(XmlElement m, string v, string cUFCabec)
-        {
-            return raiz("retConsStatServ", v, inicio(texto(m, "tpAmb"), 107)
+            => raiz("retConsStatServ", v, inicio(texto(m, "tpAmb"), 107)
                 + el("cUF", texto(m, "cUF") ?? cUFCabec) + el("dhRecbto", agora()));
-        }
 
         string respostaEnvio(XmlElement m, string v, string cUFCabec)
         {
@@ -130,11 +109,10 @@ namespace SefazSimulado
             return raiz("retConsReciNFe", v, corpo);
         }
 
-        /// <summary>Confere a assinatura da NF-e: 100 (guarda a nota) ou 297; devolve o protNFe.</summary>
+        // Confere a assinatura da NF-e: 100 (guarda a nota) ou 297; devolve o protNFe.
         string autoriza(string nfeXml, string tpAmb, string v)
         {
-            XmlDocument d = new XmlDocument();
-            d.PreserveWhitespace = true;
+            XmlDocument d = novoDocumento();
             d.LoadXml(nfeXml);
             XmlElement inf = filho(d.DocumentElement, "infNFe");
             string chave = inf == null ? "" : inf.GetAttribute("Id");
@@ -239,12 +217,10 @@ namespace SefazSimulado
             return raiz("retDownloadNFe", v, inicio(texto(m, "tpAmb"), 139) + el("dhResp", agora()) + retornos);
         }
 
-        /// <summary>
-        /// Bloco X (http://tempuri.org/): Validar(bool, bool conferirAssinatura, string xml) e Enviar(string xml).
-        /// O resultado é um texto XML:
-        ///   &lt;retorno&gt;&lt;situacao&gt;valido|rejeitado|recebido&lt;/situacao&gt;&lt;mensagem&gt;motivo&lt;/mensagem&gt;[&lt;recibo&gt;n&lt;/recibo&gt;]&lt;/retorno&gt;
-        /// (recibo só no Enviar aceito).
-        /// </summary>
+        // Bloco X (http://tempuri.org/): Validar(bool, bool conferirAssinatura, string xml) e Enviar(string xml).
+        // O resultado (string, escapada dentro de ValidarResult/EnviarResult) é um documento XML:
+        //   <retorno><situacao>valido|rejeitado|recebido</situacao><mensagem>motivo</mensagem>[<recibo>n</recibo>]</retorno>
+        // (recibo só no Enviar aceito).
         string blocoX(XmlElement op)
         {
             List<XmlElement> args = new List<XmlElement>();
@@ -254,8 +230,7 @@ namespace SefazSimulado
             string flag = args.Count > 1 ? args[1].InnerText.Trim().ToLowerInvariant() : "";
             bool conferir = enviar || flag == "true" || flag == "1";
             string situacao = "rejeitado", mensagem, recibo = null;
-            XmlDocument d = new XmlDocument();
-            d.PreserveWhitespace = true;
+            XmlDocument d = novoDocumento();
             try
             {
                 d.LoadXml(xml);
@@ -271,16 +246,13 @@ namespace SefazSimulado
                     if (enviar) recibo = novoNumero();
                 }
             }
-            catch (XmlException ex)
-            {
-                mensagem = "XML mal formado: " + ex.Message;
-            }
+            catch (XmlException ex) { mensagem = "XML mal formado: " + ex.Message; }
             string texto = "<retorno>" + el("situacao", situacao) + el("mensagem", mensagem) + el("recibo", recibo) + "</retorno>";
             return "<" + op.LocalName + "Response xmlns=\"http://tempuri.org/\"><" + op.LocalName + "Result>" + escapa(texto)
                 + "</" + op.LocalName + "Result></" + op.LocalName + "Response>";
         }
 
-        /// <summary>Confere a primeira assinatura XMLDSig do documento com o certificado do KeyInfo.</summary>
+        // Confere a primeira assinatura XMLDSig do documento com o certificado do KeyInfo.
         static bool assinaturaValida(XmlDocument d, out string falha)
         {
             XmlNodeList assinaturas = d.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
@@ -289,6 +261,7 @@ namespace SefazSimulado
             try
             {
                 SignedXml sx = new SignedXml(d);
+                sx.Resolver = null; // referências externas não são buscadas
                 sx.LoadXml((XmlElement)assinaturas[0]);
                 X509Certificate2 cert = null;
                 foreach (KeyInfoClause c in sx.KeyInfo)
@@ -301,14 +274,20 @@ namespace SefazSimulado
                 if (cert == null) falha = "Assinatura inválida: sem certificado no KeyInfo";
                 else if (sx.CheckSignature(cert, true)) return true;
             }
-            catch (Exception ex)
-            {
-                falha = "Assinatura inválida: " + ex.Message;
-            }
+            catch (Exception ex) { falha = "Assinatura inválida: " + ex.Message; }
             return false;
         }
 
         // --- apoio ---
+
+        // Documento que preserva espaços (para as assinaturas) e não resolve nada externo.
+        public static XmlDocument novoDocumento()
+        {
+            XmlDocument d = new XmlDocument();
+            d.PreserveWhitespace = true;
+            d.XmlResolver = null;
+            return d;
+        }
 
         Nota nota(string chave)
         {
@@ -316,16 +295,12 @@ namespace SefazSimulado
             return notas.TryGetValue(chave, out n) ? n : null;
         }
 
-        /// <summary>Número novo de 15 dígitos (recibo, protocolo, registro DPEC).</summary>
+        // Número novo de 15 dígitos (recibo, protocolo, registro DPEC).
         string novoNumero()
-        {
-            return "1" + DateTime.Now.ToString("yyMMdd", CultureInfo.InvariantCulture) + (++sequencia % 100000000).ToString("D8");
-        }
+            => "1" + DateTime.Now.ToString("yyMMdd", CultureInfo.InvariantCulture) + (++sequencia % 100000000).ToString("D8");
 
         static string agora()
-        {
-            return DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture);
-        }
+            => DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture);
 
         static string numero(string s)
         {
@@ -334,32 +309,22 @@ namespace SefazSimulado
         }
 
         static string raiz(string nome, string versao, string conteudo)
-        {
-            return "<" + nome + " versao=\"" + escapa(versao) + "\" xmlns=\"" + NS + "\">" + conteudo + "</" + nome + ">";
-        }
+            => "<" + nome + " versao=\"" + escapa(versao) + "\" xmlns=\"" + NS + "\">" + conteudo + "</" + nome + ">";
 
-        /// <summary>tpAmb, verAplic, [extra,] cStat e xMotivo: o começo comum das respostas.</summary>
+        // tpAmb, verAplic, [extra,] cStat e xMotivo: o começo comum das respostas.
         static string inicio(string tpAmb, int cStat, string extra = "")
-        {
-            return el("tpAmb", tpAmb) + el("verAplic", VER_APLIC) + extra + status(cStat);
-        }
+            => el("tpAmb", tpAmb) + el("verAplic", VER_APLIC) + extra + status(cStat);
 
         static string status(int cStat)
-        {
-            return el("cStat", cStat.ToString()) + el("xMotivo", motivos[cStat]);
-        }
+            => el("cStat", cStat.ToString()) + el("xMotivo", motivos[cStat]);
 
         static string el(string nome, string valor)
-        {
-            return valor == null ? "" : "<" + nome + ">" + escapa(valor) + "</" + nome + ">";
-        }
+            => valor == null ? "" : "<" + nome + ">" + escapa(valor) + "</" + nome + ">";
 
         public static string escapa(string s)
-        {
-            return s == null ? "" : SecurityElement.Escape(s);
-        }
+            => s == null ? "" : SecurityElement.Escape(s);
 
-        /// <summary>Texto do primeiro descendente com o nome local dado (null se não houver).</summary>
+        // Texto do primeiro descendente com o nome local dado (null se não houver).
         static string texto(XmlElement e, string nome)
         {
             List<XmlElement> l = todos(e, nome);
@@ -374,7 +339,7 @@ namespace SefazSimulado
             return l;
         }
 
-        /// <summary>Primeiro filho elemento com o nome local dado (qualquer um se nome for null).</summary>
+        // Primeiro filho elemento com o nome local dado (qualquer um se nome for null).
         public static XmlElement filho(XmlElement e, string nome)
         {
             foreach (XmlNode n in e.ChildNodes)

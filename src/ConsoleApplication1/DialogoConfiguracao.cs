@@ -637,6 +637,7 @@ namespace ConsoleApplication1
             this.txtSenhaCertificadoConfirmacao.PasswordChar = '*';
             this.txtSenhaCertificadoConfirmacao.Size = new System.Drawing.Size(122, 20);
             this.txtSenhaCertificadoConfirmacao.TabIndex = 3;
+            this.txtSenhaCertificadoConfirmacao.Leave += new System.EventHandler(this.txtSenhaCertificadoConfirmacao_Leave);
             // 
             // cbxLembrarSenha
             // 

@@ -33,14 +33,14 @@ namespace ConsoleApplication1
 
                 if (pProtocoloSeguranca == 0)
                 {
-                    System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12; // DEFAULT (independente da versão do framework)
+                    System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12; // DEFAULT (independente da versão do framework)
                 }
                 else
                 {
                     switch (pProtocoloSeguranca)
                     {
                         case 1:
-                            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+                            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                             break;
                         case 2:
                             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
@@ -98,7 +98,7 @@ namespace ConsoleApplication1
 
             else if (StrUF == "51")
             {
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                 return new NameNfeConsultaMT.NfeConsulta2MT();
             }
 

@@ -41,8 +41,7 @@ namespace ConsoleApplication1
 
             if (pProtocoloSeguranca == 0)
             {
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3
-                            | System.Net.SecurityProtocolType.Tls
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                             | System.Net.SecurityProtocolType.Tls11
                             | System.Net.SecurityProtocolType.Tls12;
             }
@@ -51,7 +50,7 @@ namespace ConsoleApplication1
                 switch (pProtocoloSeguranca)
                 {
                     case 1:
-                        System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3;
+                        System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                         break;
                     case 2:
                         System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;

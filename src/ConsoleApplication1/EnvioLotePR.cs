@@ -37,8 +37,7 @@ namespace ConsoleApplication1
 
                 if (pProtocoloSeguranca == 0)
                 {
-                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3
-                                | System.Net.SecurityProtocolType.Tls
+                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                                 | System.Net.SecurityProtocolType.Tls11
                                 | System.Net.SecurityProtocolType.Tls12;
                 }
@@ -47,7 +46,7 @@ namespace ConsoleApplication1
                     switch (pProtocoloSeguranca)
                     {
                         case 1:
-                            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3;
+                            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                             break;
                         case 2:
                             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;
@@ -98,8 +97,7 @@ namespace ConsoleApplication1
 
                 if (pProtocoloSeguranca == 0)
                 {
-                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3
-                                | System.Net.SecurityProtocolType.Tls
+                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                                 | System.Net.SecurityProtocolType.Tls11
                                 | System.Net.SecurityProtocolType.Tls12;
                 }
@@ -108,7 +106,7 @@ namespace ConsoleApplication1
                     switch (pProtocoloSeguranca)
                     {
                         case 1:
-                            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3;
+                            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                             break;
                         case 2:
                             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;

@@ -25,7 +25,6 @@ namespace ConsoleApplication1
             if (pProtocoloSeguranca == 0)
             {
                 System.Net.ServicePointManager.SecurityProtocol =
-                       SecurityProtocolType.Ssl3 |
                        SecurityProtocolType.Tls |
                        SecurityProtocolType.Tls11 |
                        SecurityProtocolType.Tls12;
@@ -35,7 +34,7 @@ namespace ConsoleApplication1
                 switch (pProtocoloSeguranca)
                 {
                     case 1:
-                        System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+                        System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                         break;
                     case 2:
                         System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;

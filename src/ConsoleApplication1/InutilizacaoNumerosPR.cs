@@ -26,7 +26,6 @@ namespace ConsoleApplication1
                 if (pProtocoloSeguranca == 0)
                 {
                     System.Net.ServicePointManager.SecurityProtocol =
-                           System.Net.SecurityProtocolType.Ssl3 |
                            System.Net.SecurityProtocolType.Tls |
                            System.Net.SecurityProtocolType.Tls11 |
                            System.Net.SecurityProtocolType.Tls12;
@@ -36,7 +35,7 @@ namespace ConsoleApplication1
                     switch (pProtocoloSeguranca)
                     {
                         case 1:
-                            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3;
+                            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                             break;
                         case 2:
                             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;
@@ -80,7 +79,6 @@ namespace ConsoleApplication1
                 if (pProtocoloSeguranca == 0)
                 {
                     System.Net.ServicePointManager.SecurityProtocol =
-                           System.Net.SecurityProtocolType.Ssl3 |
                            System.Net.SecurityProtocolType.Tls |
                            System.Net.SecurityProtocolType.Tls11 |
                            System.Net.SecurityProtocolType.Tls12;
@@ -90,7 +88,7 @@ namespace ConsoleApplication1
                     switch (pProtocoloSeguranca)
                     {
                         case 1:
-                            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3;
+                            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                             break;
                         case 2:
                             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;

@@ -44,15 +44,15 @@ namespace ConsoleApplication1
 
                 if (pProtocoloSeguranca == 0)
                 {
-                    // SSL 3, TLS 1.0, TLS 1.1, TLS 1.2
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    // TLS 1.0, TLS 1.1, TLS 1.2
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 }
                 else
                 {
                     switch (pProtocoloSeguranca)
                     {
                         case 1:
-                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                             break;
                         case 2:
                             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
@@ -163,7 +163,7 @@ namespace ConsoleApplication1
             if (StrUF == "52") return new NameNfeRetRecepcaoGO.NfeRetAutorizacaoGO();
             if (StrUF == "51")
             {
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                 return new NameNfeRetRecepcaoMT.NfeRetAutorizacaoMT();
             }
             if (StrUF == "23") return new NameNfeRetRecepcaoCE.NfeRetAutorizacaoCE();

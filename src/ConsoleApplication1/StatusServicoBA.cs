@@ -36,15 +36,15 @@ namespace ConsoleApplication1
 
             if (pProtocoloSeguranca == 0)
             {
-                // SSL 3, TLS 1.0, TLS 1.1, TLS 1.2
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                // TLS 1.0, TLS 1.1, TLS 1.2
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             }
             else
             {
                 switch (pProtocoloSeguranca)
                 {
                     case 1:
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; // SSL 3.0 não é mais usado
                         break;
                     case 2:
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;

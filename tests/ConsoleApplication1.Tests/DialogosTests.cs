@@ -14,40 +14,20 @@ namespace ConsoleApplication1.Tests
 {
     /// <summary>
     /// The configuration dialog and the A3 password dialog, opened in this process (under Xvfb)
-    /// and driven through their own handlers. Configuracao is a singleton, so the tests share it
-    /// and stay in this one class, which xunit runs one test at a time.
+    /// and driven through their own handlers, on this process's Configuracao (see
+    /// Ambiente.configuracaoNoProcesso).
     /// </summary>
+    [Collection("Configuracao")]
     public class DialogosTests
     {
         static readonly TimeSpan Limite = TimeSpan.FromSeconds(30);
         const BindingFlags Privado = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        private readonly string ini = Path.Combine(Ambiente.novaPasta(), "GALVEFEN_NFe.ini");
-
         /// <summary>
-        /// xunit loads ConsoleApplication1.exe from a shadow copy, so the kernel32 stand-in that the
-        /// build puts beside this assembly is copied beside that copy too, where Mono looks for it.
+        /// Ambiente (the throw-away store and its certificates) is touched here, before any X509Store
+        /// is opened.
         /// </summary>
-        static DialogosTests()
-        {
-            string exe = Path.GetDirectoryName(typeof(Configuracao).Assembly.Location);
-            string origem = Path.GetDirectoryName(new Uri(typeof(DialogosTests).Assembly.CodeBase).LocalPath);
-            string biblioteca = Path.Combine(exe, "libkernel32.so");
-            if (!File.Exists(biblioteca))
-                File.Copy(Path.Combine(origem, "libkernel32.so"), biblioteca);
-        }
-
-        /// <summary>
-        /// Ambiente (the throw-away store and its certificates) is touched by the field above, before
-        /// any X509Store is opened. Configuracao starts again on an INI in a temp folder, instead of
-        /// the one beside the test host.
-        /// </summary>
-        public DialogosTests()
-        {
-            File.WriteAllText(ini, "[NFe]\ntipoCSP=1\n");
-            typeof(Configuracao).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(Configuracao).GetField("iniFile", Privado).SetValue(Configuracao.instance(), new Ini.IniFile(ini));
-        }
+        private readonly string ini = Ambiente.configuracaoNoProcesso();
 
         [Fact]
         public void ConfiguracaoComA1GravaCertificadoEProxy()

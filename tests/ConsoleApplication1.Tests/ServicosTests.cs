@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Xml;
 using Xunit;
 
 namespace ConsoleApplication1.Tests
 {
     /// <summary>Each web-service command run as a user runs it, against the SEFAZ stand-in.</summary>
+    [Collection("Configuracao")]
     public class ServicosTests : IClassFixture<Sefaz>
     {
         const string NS = "xmlns=\"http://www.portalfiscal.inf.br/nfe\"";
@@ -184,6 +186,33 @@ namespace ConsoleApplication1.Tests
             Assert.Equal(registro, valor(ret, "nRegDPEC"));
             ret = servico(programa, "consultadpec", null, "<consDPEC " + NS + " versao=\"1.01\"><tpAmb>2</tpAmb><verAplic>1</verAplic><chNFe>" + Dados.novaChave() + "</chNFe></consDPEC>");
             Assert.Equal("127", valor(ret, "cStat"));
+        }
+
+        /// <summary>
+        /// Each client, called in this process as processa calls it, in the first step (0) and in the
+        /// one that a saved "SSL (Secure Socket Layer) 3.0" and the retries start at (1), leaves SSL 3.0
+        /// out of the process-wide protocols. The stand-in answers any client's consStatServ.
+        /// </summary>
+        [Fact]
+        public void ClientesNaoHabilitamSsl3()
+        {
+            Ambiente.configuracaoNoProcesso("nomeCertificado=" + Ambiente.SujeitoA1 + "\n");
+            var chamadas = new List<(AbstractServicoNFe, string)> {
+                (new StatusServico(), "31;4.00"), (new StatusServico(), "29;3.10"), (new StatusServico(), "41;4.00"), (new StatusServico(), "41;3.10"),
+                (new EnvioLote(), "31;4.00"), (new EnvioLote(), "41;4.00"), (new EnvioLote(), "41;3.10"), (new RetornoLote(), "31;4.00"), (new RetornoLote(), "41;4.00"),
+                (new ConsultaProtocolo(), "31;4.00"), (new ConsultaProtocolo(), "41;4.00"), (new ConsultaProtocolo(), "41;3.10"), (new CancelamentoNota(), "31;4.00"),
+                (new InutilizacaoNumeros(), "31;4.00"), (new InutilizacaoNumeros(), "29;3.10"), (new InutilizacaoNumeros(), "41;4.00"), (new InutilizacaoNumeros(), "41;3.10"),
+                (new CceRecepcao(), "31;4.00"), (new DPECRecepcao(), null), (new DPECConsulta(), null), (new nfeDownloadNfConsulta(), "91;1.00") };
+            foreach (var (cliente, cabecalho) in chamadas)
+            {
+                for (int passo = 0; passo < 2; passo++)
+                {
+                    int protocolo = passo;
+                    Assert.Contains("<cStat>107</cStat>", cliente.chamaServico(sefaz.Url, cabecalho, ConsStatServ, false, ref protocolo));
+                    Assert.Equal(passo, protocolo);
+                    Assert.False(ServicePointManager.SecurityProtocol.HasFlag(SecurityProtocolType.Ssl3), cliente + " " + cabecalho + " passo " + passo);
+                }
+            }
         }
 
         [Fact]

@@ -213,12 +213,17 @@ namespace ConsoleApplication1
 
                     signedXml.SigningKey = certificado.PrivateKey;
                 }
-                catch (CryptographicException ce)
+                catch (CryptographicException)
                 {
-                    signedXml.AddReference(reference);
-                    Console.WriteLine("Passo 5: Calcular a assinatura digital");
-                    signedXml.ComputeSignature();
+                    throw;
                 }
+                signedXml.AddReference(reference);
+                Console.WriteLine("Passo 5: Calcular a assinatura digital");
+                signedXml.ComputeSignature();
+                KeyInfo keyInfo = new KeyInfo();
+                keyInfo.AddClause(new KeyInfoX509Data(certificado));
+                signedXml.KeyInfo = keyInfo;
+                eTag.ParentNode.AppendChild(docXML.ImportNode(signedXml.GetXml(), true));
             }
 
             return docXML;
@@ -353,10 +358,11 @@ namespace ConsoleApplication1
                             var parameters = new CspParameters();
                             parameters.ProviderName = csp.Name;
                             parameters.ProviderType = csp.Type;
-                            // The key comes from the configured provider's name and type, with no
-                            // container name set. It is not taken from the certificate, so that
-                            // provider must hold the matching private key or the signature will
-                            // not verify against the certificate added in step 6.
+                            parameters.Flags = CspProviderFlags.UseDefaultKeyContainer | CspProviderFlags.UseExistingKey;
+                            // The key is the one already in the configured provider's default
+                            // container; no new key is made. It is not taken from the certificate,
+                            // so that provider must hold the matching private key or the signature
+                            // will not verify against the certificate added in step 6.
                             var rsaKey = new RSACryptoServiceProvider(parameters);
                             signedXml.SigningKey = rsaKey;
                         }
@@ -525,6 +531,7 @@ namespace ConsoleApplication1
                             // match a provider actually installed on this machine.
                             parameters.ProviderName = csp.Name;
                             parameters.ProviderType = csp.Type;
+                            parameters.Flags = CspProviderFlags.UseDefaultKeyContainer | CspProviderFlags.UseExistingKey;
                             var rsaKey = new RSACryptoServiceProvider(parameters);
                             signedXml.SigningKey = rsaKey;
                         }

@@ -70,7 +70,7 @@ namespace ConsoleApplication1
             catch (Exception e)
             {
                 this.salvaArquivoRetorno(etapa, e.Message);
-                throw new Exception(e.Message);
+                throw;
             }
 
         }
@@ -138,7 +138,7 @@ namespace ConsoleApplication1
             }
             catch (Exception e)
             {
-                this.trataExcecao("RETORNO PROCESSAMENTO" + e.Message, e);
+                this.trataExcecao("RETORNO PROCESSAMENTO", e);
             }
         }
 

@@ -220,8 +220,10 @@ namespace ConsoleApplication1
                 return null;
             }
 
-            TextReader reader = new StreamReader(nome);
-            return reader.ReadToEnd();
+            using (TextReader reader = new StreamReader(nome))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         protected void escreveArquivo(string nome, string texto)

@@ -42,8 +42,10 @@ namespace ConsoleApplication1
             {
                 return null;
             }
-            TextReader rd = new StreamReader(@nome);
-            return rd.ReadToEnd();
+            using (TextReader rd = new StreamReader(@nome))
+            {
+                return rd.ReadToEnd();
+            }
         }
 
         public void validaRz(String strUrl, string arqCabecalho, string arqConsulta, string arqSaida)

@@ -55,6 +55,7 @@ namespace ConsoleApplication1
         /// </summary>
         public string[] validaArquivo(string tipo, string nomeArquivo)
         {
+            erros.Clear();
             carregaXSD(tipo);
 
             XmlReaderSettings settings = new XmlReaderSettings();
@@ -66,10 +67,15 @@ namespace ConsoleApplication1
 
             /* cria um leitor que valida contra os schemas carregados */
             XmlReader validatingReader = XmlReader.Create(nomeArquivo, settings);
-            
-            /* read the whole xml file */
-            while (validatingReader.Read()) { }
-            validatingReader.Close();
+            try
+            {
+                /* read the whole xml file */
+                while (validatingReader.Read()) { }
+            }
+            finally
+            {
+                validatingReader.Close();
+            }
             return erros.ToArray();
         }
 
@@ -89,6 +95,7 @@ namespace ConsoleApplication1
                 // A null target namespace makes the set take the namespace declared inside each
                 // schema file.
                 schemas.Add(null, txtSchema);
+                txtSchema.Close();
             }
 
             /* compila a lista de schemas localizados */

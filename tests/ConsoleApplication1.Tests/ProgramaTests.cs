@@ -7,6 +7,7 @@ using Xunit;
 
 namespace ConsoleApplication1.Tests
 {
+    [Collection("Configuracao")]
     public class ProgramaTests
     {
         [Fact]
@@ -32,6 +33,12 @@ namespace ConsoleApplication1.Tests
             saida = programa.Executa("validaXSD", "NFe", "erro.xml");
             Assert.Contains("Foram detectados erros na estrutura do XML", saida);
             Assert.Contains("nNF", saida);
+
+            // the same ValidaXSD again, in this process: the errors of the first file are not kept
+            Ambiente.configuracaoNoProcesso("pastaXSD=" + Dados.pastaXsd() + "\narquivosXSD.NFe=nfe.xsd\n");
+            var valida = new ValidaXSD();
+            Assert.NotEmpty(valida.validaArquivo("NFe", programa.Arquivo("erro.xml")));
+            Assert.Empty(valida.validaArquivo("NFe", programa.Arquivo("ok.xml")));
         }
 
         [Fact]
@@ -60,6 +67,18 @@ namespace ConsoleApplication1.Tests
             Assert.Equal("", ((XmlElement)doc.GetElementsByTagName("Reference", SignedXml.XmlDsigNamespaceUrl)[0]).GetAttribute("URI"));
             doc.GetElementsByTagName("VendaBrutaDiaria")[0].InnerText = "9999.00";
             Assert.Throws<Xunit.Sdk.TrueException>(() => Ambiente.assinaturasValidas(doc));
+        }
+
+        /// <summary>The overload that signs a document in memory, as the A3 password check of config does.</summary>
+        [Fact]
+        public void AssinaXMLEmMemoriaDevolveODocumentoAssinado()
+        {
+            Ambiente.configuracaoNoProcesso();
+            var doc = new XmlDocument();
+            doc.LoadXml(Dados.nfe(Dados.novaChave()));
+            Assert.Same(doc, Assinatura.instance().assinaXML(doc, "infNFe", Ambiente.SujeitoA1, "", 1, ""));
+            Assert.Equal(1, Ambiente.assinaturasValidas(doc));
+            Assert.Equal("Signature", doc.GetElementsByTagName("infNFe")[0].NextSibling.LocalName);
         }
 
         [Fact]

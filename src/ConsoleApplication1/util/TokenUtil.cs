@@ -73,7 +73,7 @@ namespace ConsoleApplication1.util {
                     }
                 } catch (System.Security.Cryptography.CryptographicException e) {
                     Console.WriteLine("Falha na validacao: " + e.Message.ToString());
-                    if (e.Message.ToUpper().IndexOf("O PIN APRESENTADO ESTÁ INCORRETO") > 0) {
+                    if (e.Message.ToUpper().IndexOf("O PIN APRESENTADO ESTÁ INCORRETO") >= 0) {
                         throw new System.Exception("A senha informada está incorreta. Após 3 tentativas incorretas o token será bloqueado.");
                     }
                     //não faz nada, vai para o próximo CSP
@@ -148,7 +148,7 @@ namespace ConsoleApplication1.util {
                    attId = null;
                 }
             } catch (System.Security.Cryptography.CryptographicException e) {
-                if (e.Message.ToUpper().IndexOf("O PIN APRESENTADO ESTÁ INCORRETO") > 0) {
+                if (e.Message.ToUpper().IndexOf("O PIN APRESENTADO ESTÁ INCORRETO") >= 0) {
                     return false;
                 } else {
                     throw new System.Exception(e.Message + "\n1 - Verifique se o token está conectado ao computador (A3)." + "\n2 - Verifique o provedor CSP selecionado é compatível com o certificado(A3).");

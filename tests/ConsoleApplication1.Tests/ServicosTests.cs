@@ -68,6 +68,7 @@ namespace ConsoleApplication1.Tests
                 "</detEvento></infEvento></evento></envEvento>";
         }
 
+        /// <summary>Numbers 100 to 110 of the série; each test takes its own série, as the stand-in keeps every faixa for the run.</summary>
         static string inutilizacao(string serie)
         {
             return "<inutNFe " + NS + " versao=\"4.00\"><infInut Id=\"ID3126123456780001955500" + serie + "000000100000000110\"><tpAmb>2</tpAmb><xServ>INUTILIZAR</xServ>" +
@@ -162,7 +163,7 @@ namespace ConsoleApplication1.Tests
         public void InutilizaUmaFaixaSoUmaVez()
         {
             var programa = new Programa();
-            string serie = Dados.novaChave().Substring(25, 3);
+            string serie = "001";
             XmlDocument ret = servico(programa, "inutiliza", "31;4.00", inutilizacao(serie));
             Assert.Equal("102", valor(ret, "cStat"));
             Assert.NotEmpty(valor(ret, "nProt"));
@@ -239,7 +240,7 @@ namespace ConsoleApplication1.Tests
         {
             string pasta = Ambiente.novaPasta();
             var programa = new Programa(new Dictionary<string, string> { { "pastaNFE", pasta } });
-            XmlDocument ret = servico(programa, "inutiliza", "31;3.10", inutilizacao(Dados.novaChave().Substring(25, 3)).Replace("4.00", "3.10"));
+            XmlDocument ret = servico(programa, "inutiliza", "31;3.10", inutilizacao("002").Replace("4.00", "3.10"));
             Assert.Equal("102", valor(ret, "cStat"));
             string log = File.ReadAllText(Path.Combine(pasta, "soap_log.txt"));
             Assert.Contains("Requisição http://www.portalfiscal.inf.br/nfe/wsdl/NfeInutilizacao2/nfeInutilizacaoNF2", log);

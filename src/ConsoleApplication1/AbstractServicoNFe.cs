@@ -70,7 +70,7 @@ namespace ConsoleApplication1
 
         protected int getTipoCsp()
         {
-            return Assinatura.instance().getTipoProcedorCSP();
+            return Assinatura.instance().getTipoProvedorCSP();
         }
     }
 }

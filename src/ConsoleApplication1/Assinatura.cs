@@ -53,7 +53,7 @@ namespace ConsoleApplication1
 
         public string getSenhaCertificado()
         {
-            return getConfiguracao().getSenhacertificado();
+            return getConfiguracao().getSenhaCertificado();
         }
 
         public void setSenhaCertificado(string senha)
@@ -66,7 +66,7 @@ namespace ConsoleApplication1
             return getConfiguracao().getNomeCSP();
         }
 
-        public int getTipoProcedorCSP()
+        public int getTipoProvedorCSP()
         {
             return getConfiguracao().getTipoCSP();
         }
@@ -327,7 +327,7 @@ namespace ConsoleApplication1
                             // The PIN, provider type and provider name all come from the saved
                             // configuration, which is filled in by the dialog or by
                             // automatic-password settings.
-                            TokenUtil.LogarToken(getSenhaCertificado(), getTipoProcedorCSP(), getProvedorCSP());
+                            TokenUtil.LogarToken(getSenhaCertificado(), getTipoProvedorCSP(), getProvedorCSP());
                         }
                     }
 
@@ -503,7 +503,7 @@ namespace ConsoleApplication1
                         //as mensagens de diálogo corretamente
                         if (Configuracao.instance().getLembrarSenha() == true)
                         {
-                            TokenUtil.LogarToken(getSenhaCertificado(), getTipoProcedorCSP(), getProvedorCSP());
+                            TokenUtil.LogarToken(getSenhaCertificado(), getTipoProvedorCSP(), getProvedorCSP());
                         }
                     }
 
@@ -647,7 +647,7 @@ namespace ConsoleApplication1
                     //as mensagens de diálogo corretamente
                     if (Configuracao.instance().getLembrarSenha() == true)
                     {
-                        TokenUtil.LogarToken(getSenhaCertificado(), getTipoProcedorCSP(), getProvedorCSP());
+                        TokenUtil.LogarToken(getSenhaCertificado(), getTipoProvedorCSP(), getProvedorCSP());
                     }
                 }
             }

@@ -105,7 +105,7 @@ namespace ConsoleApplication1 {
             getIniFile().IniWriteValue(SECAO, CHAVE_SENHA_CERTIFICADO, senha);
         }
 
-        public string getSenhacertificado()
+        public string getSenhaCertificado()
         {
             String senha = DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_SENHA_CERTIFICADO));
             return senha; 

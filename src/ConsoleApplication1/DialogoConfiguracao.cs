@@ -84,8 +84,8 @@ namespace ConsoleApplication1
             textProxyURL.Text = Configuracao.instance().getProxyURL();
             textProxyUsuario.Text = Configuracao.instance().getProxyUsuario();
             textProxySenha.Text = Configuracao.instance().getProxySenha();
-            txtSenhaCertificado.Text = Configuracao.instance().getSenhacertificado();
-            txtSenhaCertificadoConfirmacao.Text = Configuracao.instance().getSenhacertificado();
+            txtSenhaCertificado.Text = Configuracao.instance().getSenhaCertificado();
+            txtSenhaCertificadoConfirmacao.Text = Configuracao.instance().getSenhaCertificado();
 
             //lembrar da senha.
             if (txtSenhaCertificado.Text != string.Empty)

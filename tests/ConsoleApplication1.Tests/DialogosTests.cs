@@ -112,7 +112,7 @@ namespace ConsoleApplication1.Tests
             Assert.Equal(new[] { "A senha deve ter no mínimo 4 dígitos." }, mensagens);
             Assert.Equal(DialogResult.OK, resultado);
             Assert.NotEqual("5678", le("senhaCertificado"));
-            Assert.Equal("5678", Configuracao.instance().getSenhacertificado());
+            Assert.Equal("5678", Configuracao.instance().getSenhaCertificado());
             Assert.Equal("S", le("lembrarSenha"));
         }
 

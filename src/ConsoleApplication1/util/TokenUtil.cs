@@ -175,7 +175,7 @@ namespace ConsoleApplication1.util {
                 if (IsA3(certificado.Subject) && Configuracao.instance().getLembrarSenha()) {
                     String senha = Assinatura.instance().getSenhaCertificado();
                     String provedor = Assinatura.instance().getProvedorCSP();
-                    int tipoProvedor = Assinatura.instance().getTipoProcedorCSP();
+                    int tipoProvedor = Assinatura.instance().getTipoProvedorCSP();
                     LogarToken(senha, tipoProvedor, provedor);
                 }
             }

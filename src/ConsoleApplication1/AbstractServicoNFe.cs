@@ -23,8 +23,8 @@ namespace ConsoleApplication1
                 String url_proxy = getProxyURL();
                 String proxy_usuario = getProxyUsuario();
                 String proxy_senha = getProxySenha();
-                ICredentials credenciaisCreds = (ICredentials)new NetworkCredential(proxy_usuario, proxy_senha);
-                prox = new WebProxy(url_proxy, true, null, credenciaisCreds);
+                ICredentials credenciais = (ICredentials)new NetworkCredential(proxy_usuario, proxy_senha);
+                prox = new WebProxy(url_proxy, true, null, credenciais);
                 soap.Proxy = prox;
             }
 

@@ -15,8 +15,8 @@ namespace ConsoleApplication1
             prepara(strUrl, (HttpWebClientProtocol)NFeCancelamento);
             XmlNode resposta = null;
 
-            XmlDocument cteDadosMsg = new XmlDocument();
-            cteDadosMsg.LoadXml(sNFeDadosMsg);
+            XmlDocument nfeDadosMsg = new XmlDocument();
+            nfeDadosMsg.LoadXml(sNFeDadosMsg);
             
             NameNfeCancelamento.nfeCabecMsg cabec = new NameNfeCancelamento.nfeCabecMsg();
             cabec.cUF = sNFeCabecMsg.Substring(0, 2);
@@ -51,9 +51,9 @@ namespace ConsoleApplication1
             try
             {
                 if(cabec.versaoDados.Equals("4.00"))
-                    resposta = NFeCancelamento.nfeRecepcaoEvento(cteDadosMsg);
+                    resposta = NFeCancelamento.nfeRecepcaoEvento(nfeDadosMsg);
                 else
-                    resposta = NFeCancelamento.nfeCancelamentoNF2(cteDadosMsg);
+                    resposta = NFeCancelamento.nfeCancelamentoNF2(nfeDadosMsg);
 
                 return resposta.OuterXml;
             }

@@ -9,29 +9,26 @@ namespace ConsoleApplication1
     {
         public override String chamaServico(String strUrl, String sNFeCabecMsg, String sNFeDadosMsg, bool pTest, ref int pProtocoloSeguranca)
         {
-            String UF = sNFeCabecMsg;
-            
-
-            ICceRecepcao NFeDist;
+            ICceRecepcao NFeRecepcaoEvento;
             XmlNode resposta = null;
 
             if (!sNFeCabecMsg.Substring(3).Equals("4.00"))
             {
-                NFeDist = new global::CceRecepcao.RecepcaoEvento();
-                prepara(strUrl, (System.Web.Services.Protocols.HttpWebClientProtocol)NFeDist);
+                NFeRecepcaoEvento = new global::CceRecepcao.RecepcaoEvento();
+                prepara(strUrl, (System.Web.Services.Protocols.HttpWebClientProtocol)NFeRecepcaoEvento);
                 global::CceRecepcao.nfeCabecMsg cabec = new global::CceRecepcao.nfeCabecMsg();
-                cabec.cUF = UF.Substring(0, 2);
-                cabec.versaoDados = UF.Substring(3);
-                ((global::CceRecepcao.RecepcaoEvento)NFeDist).nfeCabecMsgValue = cabec;
+                cabec.cUF = sNFeCabecMsg.Substring(0, 2);
+                cabec.versaoDados = sNFeCabecMsg.Substring(3);
+                ((global::CceRecepcao.RecepcaoEvento)NFeRecepcaoEvento).nfeCabecMsgValue = cabec;
             }
             else
             {
-                NFeDist = new global::CceRecepcao.RecepcaoEvento4();
-                prepara(strUrl, (System.Web.Services.Protocols.HttpWebClientProtocol)NFeDist);
+                NFeRecepcaoEvento = new global::CceRecepcao.RecepcaoEvento4();
+                prepara(strUrl, (System.Web.Services.Protocols.HttpWebClientProtocol)NFeRecepcaoEvento);
             }
 
-            XmlDocument cteDadosMsg = new XmlDocument();
-            cteDadosMsg.LoadXml(sNFeDadosMsg);
+            XmlDocument nfeDadosMsg = new XmlDocument();
+            nfeDadosMsg.LoadXml(sNFeDadosMsg);
 
             if (pProtocoloSeguranca == 0)
             {
@@ -57,7 +54,7 @@ namespace ConsoleApplication1
             }
             try
             {
-                resposta = NFeDist.nfeRecepcaoEvento(cteDadosMsg);
+                resposta = NFeRecepcaoEvento.nfeRecepcaoEvento(nfeDadosMsg);
             }   
             catch (Exception e)
             {

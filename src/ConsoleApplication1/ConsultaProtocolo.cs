@@ -21,8 +21,8 @@ namespace ConsoleApplication1
                 prepara(strUrl, (System.Web.Services.Protocols.HttpWebClientProtocol)NFeConsulta);
                 XmlNode resposta = null;
 
-                XmlDocument cteDadosMsg = new XmlDocument();
-                cteDadosMsg.LoadXml(sNFeDadosMsg);
+                XmlDocument nfeDadosMsg = new XmlDocument();
+                nfeDadosMsg.LoadXml(sNFeDadosMsg);
                 NameNfeConsulta.nfeCabecMsg cabec = new NameNfeConsulta.nfeCabecMsg();
                 cabec.cUF = UF;
                 cabec.versaoDados = sNFeCabecMsg.Substring(3);
@@ -58,11 +58,11 @@ namespace ConsoleApplication1
                 {
                     if (cabec.versaoDados.Equals("4.00"))
                     {
-                        resposta = NFeConsulta.nfeConsultaNF(cteDadosMsg);
+                        resposta = NFeConsulta.nfeConsultaNF(nfeDadosMsg);
                     }
                     else
                     {
-                        resposta = NFeConsulta.nfeConsultaNF2(cteDadosMsg);
+                        resposta = NFeConsulta.nfeConsultaNF2(nfeDadosMsg);
                     }
                     return resposta.OuterXml;
                 }

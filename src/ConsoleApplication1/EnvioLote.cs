@@ -36,8 +36,8 @@ namespace ConsoleApplication1
                 oNfeRecepcao.nfeCabecMsgValue = oNFeCabeçalho;
 
             /* Declarando o XmlDocument onde estará salvo o XML a ser enviado */
-            XmlDocument docNaoAssinado = new XmlDocument();
-            docNaoAssinado.LoadXml(sNFeDadosMsg);
+            XmlDocument docLote = new XmlDocument();
+            docLote.LoadXml(sNFeDadosMsg);
 
             if (pProtocoloSeguranca == 0)
             {
@@ -65,7 +65,7 @@ namespace ConsoleApplication1
             }
 
             try {
-                retorno = oNfeRecepcao.nfeAutorizacaoLote(docNaoAssinado);
+                retorno = oNfeRecepcao.nfeAutorizacaoLote(docLote);
             } catch (Exception e) {
                 if (!pTest) {
                     pProtocoloSeguranca = 0;

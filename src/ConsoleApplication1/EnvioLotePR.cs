@@ -32,8 +32,8 @@ namespace ConsoleApplication1
                 }
 
                 /* Declarando o XmlDocument onde estará salvo o XML a ser enviado */
-                XmlDocument docNaoAssinado = new XmlDocument();
-                docNaoAssinado.LoadXml(sNFeDadosMsg);
+                XmlDocument docLote = new XmlDocument();
+                docLote.LoadXml(sNFeDadosMsg);
 
                 if (pProtocoloSeguranca == 0)
                 {
@@ -61,7 +61,7 @@ namespace ConsoleApplication1
                 }
 
                 try {
-                    retorno = oNfeRecepcao.nfeAutorizacaoLote(docNaoAssinado);
+                    retorno = oNfeRecepcao.nfeAutorizacaoLote(docLote);
                 } catch (Exception e) {
                     if (!pTest) {
                         pProtocoloSeguranca = 0;
@@ -92,8 +92,8 @@ namespace ConsoleApplication1
                 }
 
                 /* Declarando o XmlDocument onde estará salvo o XML a ser enviado */
-                XmlDocument docNaoAssinado = new XmlDocument();
-                docNaoAssinado.LoadXml(sNFeDadosMsg);
+                XmlDocument docLote = new XmlDocument();
+                docLote.LoadXml(sNFeDadosMsg);
 
                 if (pProtocoloSeguranca == 0)
                 {
@@ -121,7 +121,7 @@ namespace ConsoleApplication1
                 }
 
                 try {
-                    retorno = oNfeRecepcao.nfeAutorizacaoLote(docNaoAssinado);
+                    retorno = oNfeRecepcao.nfeAutorizacaoLote(docLote);
                 } catch (Exception e) {
                     if (!pTest) {
                         pProtocoloSeguranca = 0;

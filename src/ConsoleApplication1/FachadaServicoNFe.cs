@@ -76,29 +76,29 @@ namespace ConsoleApplication1
             processa(new CancelamentoNota(), strUrl, arqCabecalho, arqCancelamento, arqSaida);
         }
 
-        public void inutilizaNumeros(string strUrl, string arqCabecalho, string arqCancelamento, string arqSaida)
+        public void inutilizaNumeros(string strUrl, string arqCabecalho, string arqDados, string arqSaida)
         {
-            processa(new InutilizacaoNumeros(), strUrl, arqCabecalho, arqCancelamento, arqSaida);
+            processa(new InutilizacaoNumeros(), strUrl, arqCabecalho, arqDados, arqSaida);
         }
 
-        public void consultaProtocolo(string strUrl, string arqCabecalho, string arqCancelamento, string arqSaida)
+        public void consultaProtocolo(string strUrl, string arqCabecalho, string arqDados, string arqSaida)
         {
-            processa(new ConsultaProtocolo(), strUrl, arqCabecalho, arqCancelamento, arqSaida);
+            processa(new ConsultaProtocolo(), strUrl, arqCabecalho, arqDados, arqSaida);
         }
 
-        public void statusServico(string strUrl, string arqCabecalho, string arqCancelamento, string arqSaida)
+        public void statusServico(string strUrl, string arqCabecalho, string arqDados, string arqSaida)
         {
-            processa(new StatusServico(), strUrl, arqCabecalho, arqCancelamento, arqSaida);
+            processa(new StatusServico(), strUrl, arqCabecalho, arqDados, arqSaida);
         }
 
-        public void dpecRecepcao(string strUrl, string arqCabecalho, string arqCancelamento, string arqSaida)
+        public void dpecRecepcao(string strUrl, string arqCabecalho, string arqDados, string arqSaida)
         {
-            processa(new DPECRecepcao(), strUrl, arqCabecalho, arqCancelamento, arqSaida);
+            processa(new DPECRecepcao(), strUrl, arqCabecalho, arqDados, arqSaida);
         }
 
-        public void dpecConsulta(string strUrl, string arqCabecalho, string arqCancelamento, string arqSaida)
+        public void dpecConsulta(string strUrl, string arqCabecalho, string arqDados, string arqSaida)
         {
-            processa(new DPECConsulta(), strUrl, arqCabecalho, arqCancelamento, arqSaida);
+            processa(new DPECConsulta(), strUrl, arqCabecalho, arqDados, arqSaida);
         }
 
         public void EnvioCce(string strUrl, string arqCabecalho, string arqRecepcao, string arqSaida)

@@ -27,10 +27,10 @@ namespace ConsoleApplication1.util {
                             ss.AppendChar(c);
                         }
                         param.KeyPassword = ss;
-                        System.Security.Cryptography.RSACryptoServiceProvider rsa2 = new System.Security.Cryptography.RSACryptoServiceProvider(param);
-                        rsa2.PersistKeyInCsp = false;
+                        System.Security.Cryptography.RSACryptoServiceProvider rsa = new System.Security.Cryptography.RSACryptoServiceProvider(param);
+                        rsa.PersistKeyInCsp = false;
                         //força o usuario a digitar a senha
-                        rsa2.ToXmlString(false);
+                        rsa.ToXmlString(false);
                     }
                     logado = true;
                 }
@@ -63,10 +63,10 @@ namespace ConsoleApplication1.util {
                         Console.WriteLine("Passa senha para o CSP");
                         param.KeyPassword = ss;
                         Console.WriteLine("Executa validacao do CSP");
-                        System.Security.Cryptography.RSACryptoServiceProvider rsa2 = new System.Security.Cryptography.RSACryptoServiceProvider(param);
+                        System.Security.Cryptography.RSACryptoServiceProvider rsa = new System.Security.Cryptography.RSACryptoServiceProvider(param);
                         Console.WriteLine("Verificando arquivo RSA");  
-                        rsa2.PersistKeyInCsp = false; //força o usuario a digitar a senha
-                        rsa2.ToXmlString(false);
+                        rsa.PersistKeyInCsp = false; //força o usuario a digitar a senha
+                        rsa.ToXmlString(false);
                         Console.WriteLine("CSP Valido encontrado");
                         retorno = cspNameType;
                         break;
@@ -191,11 +191,11 @@ namespace ConsoleApplication1.util {
         ///    Retorna vazio caso OK, e mensagema de erro caso o mesmo esteja inválido.
         /// </returns>
         public static String ValidaSenhaDoToken(String senha) {
-            String senha2 = senha.Trim(); // elimina os spaces em branco antes e depois do texto
+            String senhaSemEspacos = senha.Trim(); // elimina os spaces em branco antes e depois do texto
 
-            if (senha2.Length < 4) {
+            if (senhaSemEspacos.Length < 4) {
                 return "A senha deve ter no mínimo 4 dígitos.";
-            } if (senha2.Length > 15) {
+            } if (senhaSemEspacos.Length > 15) {
                 return "A senha deve ter no máximo 15 dígitos.";
             }
 

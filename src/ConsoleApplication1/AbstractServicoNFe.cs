@@ -19,12 +19,11 @@ namespace ConsoleApplication1
 
             if (usaProxy())
             {
-                WebProxy prox = null;
                 String url_proxy = getProxyURL();
                 String proxy_usuario = getProxyUsuario();
                 String proxy_senha = getProxySenha();
-                ICredentials credenciais = (ICredentials)new NetworkCredential(proxy_usuario, proxy_senha);
-                prox = new WebProxy(url_proxy, true, null, credenciais);
+                ICredentials credenciais = new NetworkCredential(proxy_usuario, proxy_senha);
+                WebProxy prox = new WebProxy(url_proxy, true, null, credenciais);
                 soap.Proxy = prox;
             }
 

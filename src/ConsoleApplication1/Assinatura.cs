@@ -117,7 +117,6 @@ namespace ConsoleApplication1
                 int dwProvType = 0;
                 int index = 0;
                 StringBuilder pszProvName = new StringBuilder();
-                index = 0;
                 // Two-call pattern. The first call passes a null buffer to get the name length
                 // into len. The loop ends when the API returns false, which is how it reports
                 // there are no more providers. Because index++ is a post-increment, the second
@@ -150,13 +149,11 @@ namespace ConsoleApplication1
         /// <summary>
         /// The given document is changed in place and the same instance is returned.
         /// </summary>
-        public System.Xml.XmlDocument assinaXML(System.Xml.XmlDocument xml, string nomeTag , string nomeCertificado, string pinA3, int tipoCSP, string nomeCSP)
+        public System.Xml.XmlDocument assinaXML(System.Xml.XmlDocument docXML, string nomeTag , string nomeCertificado, string pinA3, int tipoCSP, string nomeCSP)
         {
 
             Console.WriteLine("Iniciando teste de assinatura.");
             // Passo 1: Obter os objetos principais: Documento xml e Certificado digital
-            XmlDocument docXML = xml;
-
             Console.WriteLine("Obtendo certificado.");
             X509Certificate2 certificado = getCertificado(nomeCertificado);
             if (certificado == null)
@@ -198,7 +195,7 @@ namespace ConsoleApplication1
 
                 // Passo 3: Aplicar os algoritmos de transformação 
                 reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
-                reference.AddTransform(new XmlDsigC14NTransform());;
+                reference.AddTransform(new XmlDsigC14NTransform());
 
                 // Passo 4: Definir a chave de criptografia do alogoritmo de assinatura assimétrica
                 SignedXml signedXml = new SignedXml(docXML);
@@ -587,14 +584,12 @@ namespace ConsoleApplication1
 
         public X509Certificate2 getCertificado()
         {
-            X509Certificate2 xCertificado = obterCertificadoRepositorio(Configuracao.instance().getNomeCertificado());
-            return xCertificado;
+            return obterCertificadoRepositorio(Configuracao.instance().getNomeCertificado());
         }
 
         public X509Certificate2 getCertificado(string nomeCertificado)
         {
-            X509Certificate2 xCertificado = obterCertificadoRepositorio(nomeCertificado);
-            return xCertificado;
+            return obterCertificadoRepositorio(nomeCertificado);
         }
 
         public ProviderNameType getCSP()

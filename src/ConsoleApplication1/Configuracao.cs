@@ -94,8 +94,7 @@ namespace ConsoleApplication1 {
         }
 
         public string getProxySenha() {
-            String senha = DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_PROXY_SENHA));
-            return senha; 
+            return DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_PROXY_SENHA));
         }
 
         
@@ -107,8 +106,7 @@ namespace ConsoleApplication1 {
 
         public string getSenhaCertificado()
         {
-            String senha = DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_SENHA_CERTIFICADO));
-            return senha; 
+            return DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_SENHA_CERTIFICADO));
         }    
         
 

@@ -128,8 +128,7 @@ namespace ConsoleApplication1
         /// </summary>
         private static void selecionaItemCombo(ComboBox combo, string texto)
         {
-            int i = combo.Items.IndexOf(texto);
-            combo.SelectedIndex = i;
+            combo.SelectedIndex = combo.Items.IndexOf(texto);
         }
 
 

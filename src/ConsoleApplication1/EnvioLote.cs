@@ -14,8 +14,7 @@ namespace ConsoleApplication1
             string strUF = sNFeCabecMsg.Substring(0, 2);
             if (strUF == "41")
             {
-                EnvioLotePR oEnvioLotePR = new EnvioLotePR();
-                return oEnvioLotePR.chamaServico(strUrl, sNFeCabecMsg, sNFeDadosMsg, pTest, ref pProtocoloSeguranca);
+                return new EnvioLotePR().chamaServico(strUrl, sNFeCabecMsg, sNFeDadosMsg, pTest, ref pProtocoloSeguranca);
             }
 
             /* Declara a classe do serviço a ser chamada */

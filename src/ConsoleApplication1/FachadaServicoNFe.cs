@@ -167,9 +167,8 @@ namespace ConsoleApplication1
         // ----------------------------------------------------------------
         // Metodos auxiliares
         // ----------------------------------------------------------------		
-        protected void processa(AbstractServicoNFe servico, string strUrl, string arqCabecalho, string arqDados, string arqSaida)
+        protected void processa(AbstractServicoNFe servico, string strUrl, string sNFeCabecMsg, string arqDados, string arqSaida)
         {
-            string sNFeCabecMsg = arqCabecalho;
             string sNFeDadosMsg = leArquivo(arqDados);
             TokenUtil.inicializaToken();
             int TmpProtSeg = 0;

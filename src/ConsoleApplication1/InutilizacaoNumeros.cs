@@ -75,7 +75,7 @@ namespace ConsoleApplication1
                     throw new Exception(e.Message);
                 else
                     return chamaServico(strUrl, sNFeCabecMsg, sNFeDadosMsg, true, ref pProtocoloSeguranca);
-            };
+            }
         }
 
         protected InfeInutilizacao BuscaServico(string StrUF)

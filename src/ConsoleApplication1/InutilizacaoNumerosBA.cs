@@ -60,7 +60,7 @@ namespace ConsoleApplication1
                     throw new Exception(e.Message);
                 else
                     return chamaServico(strUrl, sNFeCabecMsg, sNFeDadosMsg, true, ref pProtocoloSeguranca);
-            };
+            }
 
             return ret.OuterXml;
         }

@@ -61,7 +61,7 @@ namespace ConsoleApplication1
                         throw new System.Exception(e.Message);
                     else
                         return chamaServico(strUrl, sNFeCabecMsg, sNFeDadosMsg, true, ref pProtocoloSeguranca);
-                };
+                }
             }
             else
             {
@@ -114,7 +114,7 @@ namespace ConsoleApplication1
                         throw new System.Exception(e.Message);
                     else
                         return chamaServico(strUrl, sNFeCabecMsg, sNFeDadosMsg, true, ref pProtocoloSeguranca);
-                };
+                }
             }
 
             return ret.OuterXml;

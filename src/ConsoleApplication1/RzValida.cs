@@ -25,7 +25,7 @@ namespace ConsoleApplication1
         /// <param name="texto">Texto a escrever</param>
         protected void escreveArquivo(String nome, String texto)
         {
-            TextWriter wr = new StreamWriter(@nome);
+            TextWriter wr = new StreamWriter(nome);
             wr.Write(texto);
             wr.Flush();
             wr.Close();
@@ -42,7 +42,7 @@ namespace ConsoleApplication1
             {
                 return null;
             }
-            using (TextReader rd = new StreamReader(@nome))
+            using (TextReader rd = new StreamReader(nome))
             {
                 return rd.ReadToEnd();
             }

@@ -57,7 +57,7 @@ namespace ConsoleApplication1
 
                 try
                 {
-                    xmlRetorno = (XmlNode)svc.nfeStatusServicoNF(DadosMsg);
+                    xmlRetorno = svc.nfeStatusServicoNF(DadosMsg);
                 }
                 catch (Exception ex)
                 {
@@ -113,7 +113,7 @@ namespace ConsoleApplication1
 
                 try
                 {
-                    xmlRetorno = (XmlNode)svc.nfeStatusServicoNF(DadosMsg);
+                    xmlRetorno = svc.nfeStatusServicoNF(DadosMsg);
                 }
                 catch (Exception ex)
                 {

@@ -29,8 +29,7 @@ namespace ConsoleApplication1
         public bool processa(string tipo, string nomeArquivo)
         {
 
-            string[] erros = null;
-            erros = this.validaArquivo(tipo, nomeArquivo);
+            string[] erros = this.validaArquivo(tipo, nomeArquivo);
 
             if (erros == null || erros.Length == 0)
             {

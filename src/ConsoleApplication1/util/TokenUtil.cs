@@ -131,7 +131,7 @@ namespace ConsoleApplication1.util {
                    elemAssinatura = xmlDoc.CreateElement("assinatura");
                    attId = xmlDoc.CreateAttribute("id");
                    textIdMsg = xmlDoc.CreateTextNode("nfe101010");
-                   attId.AppendChild(textIdMsg); ;
+                   attId.AppendChild(textIdMsg);
                    elemAssinatura.Attributes.Append(attId);
                    elemCab.AppendChild(elemAssinatura);
                    //Efetua a assinatura. Ao invéz do XML do NFE, que assina o "infNFe", aqui assina o nó "assinatura".

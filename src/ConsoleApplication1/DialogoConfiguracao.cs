@@ -19,8 +19,8 @@ namespace ConsoleApplication1
         ComboBox comboCertificados;
         private Label label1;
         private Label lblCopy;
-        private Button button1;
-        private Button button2;
+        private Button btnCancelar;
+        private Button btnOK;
         private List<ProviderNameType> listaDeCsp = null;
         /// <summary>
         /// Token password checks left while this dialog is open. Each new dialog starts again at 3.
@@ -140,7 +140,7 @@ namespace ConsoleApplication1
             lblCopy.Text = "©" + DateTime.Now.ToString("yyyy") + " - GALVEFEN Informática.";
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnCancelar_Click(object sender, EventArgs e)
         {
             this.Close();
         }
@@ -149,7 +149,7 @@ namespace ConsoleApplication1
         /// Order matters. Field checks run first. For a token certificate the password is then
         /// checked on the token itself, and only after that are settings saved.
         /// </summary>
-        private void button2_Click(object sender, EventArgs e)
+        private void btnOK_Click(object sender, EventArgs e)
         {
             if (!validaDados())
             { //encerra a validação e retorna para tela
@@ -213,7 +213,7 @@ namespace ConsoleApplication1
 
         /// <summary>
         /// A password is kept only for a token certificate with the remember box ticked. In every
-        /// other case the stored password is blanked. Exceptions reach button2_Click, which shows
+        /// other case the stored password is blanked. Exceptions reach btnOK_Click, which shows
         /// them.
         /// </summary>
         private void gravaDados()
@@ -434,8 +434,8 @@ namespace ConsoleApplication1
             this.comboCertificados = new System.Windows.Forms.ComboBox();
             this.label1 = new System.Windows.Forms.Label();
             this.lblCopy = new System.Windows.Forms.Label();
-            this.button1 = new System.Windows.Forms.Button();
-            this.button2 = new System.Windows.Forms.Button();
+            this.btnCancelar = new System.Windows.Forms.Button();
+            this.btnOK = new System.Windows.Forms.Button();
             this.label4 = new System.Windows.Forms.Label();
             this.comboCSP = new System.Windows.Forms.ComboBox();
             this.textProxyURL = new System.Windows.Forms.TextBox();
@@ -488,27 +488,27 @@ namespace ConsoleApplication1
             this.lblCopy.TabIndex = 2;
             this.lblCopy.Text = "lblCopy";
             // 
-            // button1
+            // btnCancelar
             // 
-            this.button1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.button1.Location = new System.Drawing.Point(421, 292);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(75, 23);
-            this.button1.TabIndex = 8;
-            this.button1.Text = "&Cancelar";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnCancelar.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnCancelar.Location = new System.Drawing.Point(421, 292);
+            this.btnCancelar.Name = "btnCancelar";
+            this.btnCancelar.Size = new System.Drawing.Size(75, 23);
+            this.btnCancelar.TabIndex = 8;
+            this.btnCancelar.Text = "&Cancelar";
+            this.btnCancelar.UseVisualStyleBackColor = true;
+            this.btnCancelar.Click += new System.EventHandler(this.btnCancelar_Click);
             // 
-            // button2
+            // btnOK
             // 
-            this.button2.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.button2.Location = new System.Drawing.Point(340, 292);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(75, 23);
-            this.button2.TabIndex = 7;
-            this.button2.Text = "&OK";
-            this.button2.UseVisualStyleBackColor = true;
-            this.button2.Click += new System.EventHandler(this.button2_Click);
+            this.btnOK.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnOK.Location = new System.Drawing.Point(340, 292);
+            this.btnOK.Name = "btnOK";
+            this.btnOK.Size = new System.Drawing.Size(75, 23);
+            this.btnOK.TabIndex = 7;
+            this.btnOK.Text = "&OK";
+            this.btnOK.UseVisualStyleBackColor = true;
+            this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
             // 
             // label4
             // 
@@ -675,8 +675,8 @@ namespace ConsoleApplication1
             this.ClientSize = new System.Drawing.Size(508, 322);
             this.Controls.Add(this.gbxProxy);
             this.Controls.Add(this.groupBox1);
-            this.Controls.Add(this.button2);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnOK);
+            this.Controls.Add(this.btnCancelar);
             this.Controls.Add(this.lblCopy);
             this.KeyPreview = true;
             this.Name = "DialogoConfiguracao";

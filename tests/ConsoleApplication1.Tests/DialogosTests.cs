@@ -54,7 +54,7 @@ namespace ConsoleApplication1.Tests
                 campo<TextBox>(dialogo, "textProxyURL").Text = "http://proxy.teste:8080";
                 campo<TextBox>(dialogo, "textProxyUsuario").Text = "maria";
                 campo<TextBox>(dialogo, "textProxySenha").Text = "outra";
-                chama(dialogo, "button2_Click");
+                chama(dialogo, "btnOK_Click");
             });
 
             Assert.Equal(new[] { "Configurações salvas com sucesso!" }, mensagens);
@@ -80,10 +80,10 @@ namespace ConsoleApplication1.Tests
             {
                 var senha = campo<TextBox>(dialogo, "txtSenhaCertificado");
                 Assert.True(senha.Enabled);
-                chama(dialogo, "button2_Click");
+                chama(dialogo, "btnOK_Click");
                 Assert.Equal("Informe a senha do certificado", campo<ErrorProvider>(dialogo, "erros").GetError(senha));
                 Assert.True(dialogo.Visible);
-                chama(dialogo, "button1_Click");
+                chama(dialogo, "btnCancelar_Click");
             });
 
             Assert.Empty(mensagens);
